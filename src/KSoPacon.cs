@@ -64,9 +64,11 @@ namespace KSoPaconBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // A new channel replaces the old one without closing it; the service contract requires
+            // The old channel is aborted and a new one replaces it; the service contract requires
             // a session, so the server state from the earlier login does not carry over and a
             // login has to follow.
+            if (this.com != null)
+                ((IClientChannel)this.com).Abort();
             this.com = new ServiceWrapper<KSoPaconBD.ServiceReference.IKSoPaconWCF>(valueA, valueB).Channel;
         }
 
@@ -75,9 +77,10 @@ namespace KSoPaconBD
         }
 
         /// <summary>
-        /// Sends the client's delta to the server. A dropped channel or a timeout is retried once
-        /// after a reconnect; a failure during that retry is not caught here and reaches the client
-        /// as it is.
+        /// Sends the client's delta to the server. A dropped channel is retried once after a
+        /// reconnect; a failure during that retry is not caught here and reaches the client as it
+        /// is. After a timeout the channel is rebuilt but the delta is not sent again, since the
+        /// server may already have applied it.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -111,11 +114,7 @@ namespace KSoPaconBD
             catch (TimeoutException ex)
             {
                 this.InicializaServer();
-                obj = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (obj == null)
-                    return DBNull.Value;
-                else
-                    return obj;
+                throw new COMException(ex.GetType().FullName + Message);
 
             }
             catch (Exception ex)
@@ -580,8 +579,9 @@ namespace KSoPaconBD
         }
 
         /// <summary>
-        /// Runs SQL on the server. A dropped channel or a timeout is retried once after a
-        /// reconnect, and the input is cast again inside each handler.
+        /// Runs SQL on the server. A dropped channel is retried once after a reconnect, and the
+        /// input is cast again inside that handler. After a timeout the channel is rebuilt but the
+        /// statement is not sent again, since the server may already have run it.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -607,10 +607,7 @@ namespace KSoPaconBD
             catch (TimeoutException ex)
             {
                 this.InicializaServer();
-                object[] objs = (object[])pDataIN;
-                int retorno = this.com.EjecutarSQL(objs, out object[] objs1, out pStError);
-                pDataOUT = objs1;
-                return retorno;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
 
             }
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Text;
@@ -160,9 +161,15 @@ namespace KSoPaconBD.Tests
 
             RestartServer();
             Assert.Equal("paquete", client.AS_GetRecords("clientes", -1, out int records, 0, null, ref parameters, ref owner));
-            RestartServer();
-            Assert.Equal(0, client.EjecutarSQL(new object[] { "select 5" }, out object rows, out string error));
-            Assert.Equal(new object[] { "5" }, (object[])rows);
+
+            // A statement that outlasts the call's timeout has already run on the server: it is not
+            // sent again, and the rebuilt channel answers the next call.
+            client.EjecutarSQL(new object[] { "create table conteo (total int)" }, out object rows, out string error);
+            object channel = typeof(KSoPacon).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
+            ((IContextChannel)channel).OperationTimeout = TimeSpan.FromMilliseconds(200);
+            Assert.Throws<COMException>(() => client.EjecutarSQL(new object[] { "with recursive c(x) as (select 1 union all select x + 1 from c where x < 5000000) insert into conteo select count(*) from c" }, out rows, out error));
+            Assert.Equal(0, client.EjecutarSQL(new object[] { "select count(*) from conteo" }, out rows, out error));
+            Assert.Equal(new object[] { "1" }, (object[])rows);
 
             RestartServer();
             Assert.Throws<COMException>(() => client.Generic(new object[] { "a" }, out object data));
