@@ -69,7 +69,7 @@ namespace KSoPaconBD
             // login has to follow.
             if (this.com != null)
                 ((IClientChannel)this.com).Abort();
-            this.com = new ServiceWrapper<KSoPaconBD.ServiceReference.IKSoPaconWCF>(valueA, valueB).Channel;
+            this.com = new ServiceWrapper<IKSoPaconWCF>(valueA, valueB).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
@@ -527,8 +527,7 @@ namespace KSoPaconBD
             {
  
                 object[] objs = (object[])pDataIN;
-                int retorno = this.com.GenerarRMT(objs);
-                return retorno;
+                return this.com.GenerarRMT(objs);
             }
             catch (FaultException ex)
             {
